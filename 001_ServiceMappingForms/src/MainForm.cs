@@ -540,30 +540,30 @@ namespace Service.Mapping.Forms
                     if (isGeocoded)
                     {
                         this.mapLayout.CreateLabel(
-                            type: type,
+                            addressType: type,
                             addressIndex: addressIndex,
-                            key: key,
+                            formId: key,
                             longitude: address.Longitude,
                             latitude: address.Latitude,
-                            balloonHeader: caption,
-                            balloonBodyLine1: address.FormattedLine1,
-                            balloonBodyLine2: address.FormattedLine2,
-                            balloonBodyLine3: apn,
-                            balloonBodyLine4: priceText,
-                            bitmap: bitmap);
+                            title: caption,
+                            line1: address.FormattedLine1,
+                            line2: address.FormattedLine2,
+                            assessorsParcelNumber: apn,
+                            price: priceText,
+                            thumbnailImage: bitmap);
                     }
                     else
                     {
                         this.mapLayout.CreateUpperRightLabel(
-                            type: type,
+                            addressType: type,
                             addressIndex: addressIndex,
-                            key: key,
-                            name: caption,
-                            formattedLine1: address.FormattedLine1,
-                            formattedLine2: address.FormattedLine2,
-                            apn: apn,
-                            priceText: priceText,
-                            bitmap: bitmap);
+                            formId: key,
+                            title: caption,
+                            line1: address.FormattedLine1,
+                            line2: address.FormattedLine2,
+                            assessorsParcelNumber: apn,
+                            price: priceText,
+                            thumbnailImage: bitmap);
                     }
                 }
             }
@@ -917,7 +917,7 @@ namespace Service.Mapping.Forms
                 {
                     TrackBar trackBar = sender as TrackBar;
                     LabelScale labelScale = CalculateLabelScale(trackBar.Value);
-                    this.mapLayout.SetLabelScale(labelScale);
+                    this.mapLayout.SetLabelScale(LabelScaleBase + LabelScaleTick * (int)labelScale);
                     settings.LabelScale = trackBar.Value;
                 }
             }
@@ -1623,7 +1623,7 @@ namespace Service.Mapping.Forms
             this.mapLayout.SetShowProximity(showProximity);
             this.mapLayout.SetShowThumbnail(showThumbnail);
             this.mapLayout.SetUsingArrowLabels(useArrows);
-            this.mapLayout.SetLabelScale(labelScale);
+            this.mapLayout.SetLabelScale(LabelScaleBase + LabelScaleTick * (int)labelScale);
 
             this.mapLayout.SetLabelBorderColor(AddressType.Subject, subjLabelBorderColor);
             this.mapLayout.SetLabelTextColor(AddressType.Subject, subjLabelTextColor);
@@ -1663,7 +1663,7 @@ namespace Service.Mapping.Forms
             bool showProximity = this.mapLayout.GetShowProximity();
             bool showThumbnail = this.mapLayout.GetShowThumbnail();
             bool useArrows = this.mapLayout.GetUsingArrowLabels();
-            LabelScale labelScale = this.mapLayout.GetLabelScale();
+            LabelScale labelScale = (LabelScale)Math.Round((this.mapLayout.GetLabelScale() - LabelScaleBase) / LabelScaleTick);
 
             Color subjLabelBorderColor = this.mapLayout.GetLabelBorderColor(AddressType.Subject);
             Color subjLabelTextColor = this.mapLayout.GetLabelTextColor(AddressType.Subject);
@@ -1841,7 +1841,7 @@ namespace Service.Mapping.Forms
             this.chkShowAPN.Checked = this.mapLayout.GetShowAssessorsParcelNumber();
             this.chkShowPrices.Checked = this.mapLayout.GetShowPrice();
 
-            LabelScale labelScale = this.mapLayout.GetLabelScale();
+            LabelScale labelScale = (LabelScale)Math.Round((this.mapLayout.GetLabelScale() - LabelScaleBase) / LabelScaleTick);
             int trackValue = CalculateLabelScaleTrackBarValue(labelScale);
             this.tbLabelSize.Value = trackValue;
 

@@ -599,11 +599,15 @@ namespace Service.Mapping.Forms
         /// Windows Forms dialogs require a single-threaded apartment.
         /// </summary>
         [STAThread]
-        public static void Main()
+        public static void Main(string[] args)
         {
             Application.EnableVisualStyles();
             // This must run before any window is created, or it throws InvalidOperationException.
             Application.SetCompatibleTextRenderingDefault(false);
+            // The map page address and the map key come from the command line.
+            MainForm form = new MainForm(new TestSettingsProvider(), args[0], args[1], null);
+            form.InitializeMap();
+            Application.Run(form);
         }
 
         #endregion  //  Main 
@@ -1248,7 +1252,7 @@ namespace Service.Mapping.Forms.Services
             credentials = Uri.EscapeDataString(credentials);
             string requestUrl = string.Format(
                 "{0}?addressLine={1}&locality={2}&adminDistrict={3}&postalCode={4}&countryRegion={5}&key={6}",
-                "https://dev.virtualearth.net/REST/v1/Locations/",
+                Environment.GetEnvironmentVariable("SERVICE_MAPPING_GEOCODE_URL") ?? "https://dev.virtualearth.net/REST/v1/Locations/",
                 addressLine,
                 locality,
                 adminDistrict,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
@@ -113,9 +114,10 @@ namespace Service.Mapping.Lib
                     {
                         try
                         {
-                            // Each iteration writes only to its own location's Altitude.
-                            ParallelHelper<SerializableLocation>.ForEach(locations, (location) =>
+                            // Each iteration writes only to its own index in the list.
+                            ParallelHelper<int>.ForEach(Enumerable.Range(0, locations.Count), (index) =>
                             {
+                                SerializableLocation location = locations[index];
 
                                 double locationLongitude = location.Longitude;
                                 double locationLatitude = location.Latitude;
@@ -147,6 +149,8 @@ namespace Service.Mapping.Lib
                                 }
 
                                 location.Altitude = getAltitude;
+                                // SerializableLocation is a struct, so the copy is written back into the list.
+                                locations[index] = location;
                             });
                         }
                         catch (ParallelException exception)
@@ -621,8 +625,8 @@ namespace Service.Mapping.Lib
             int viewportX = viewportPoint.X;
             int viewportY = viewportPoint.Y;
 
-            // A null image yields null, which is passed to the script as the thumbnail.
-            string thumbnailImageBase64 = CreateThumbnailImageBase64(thumbnailImage);
+            // A null image yields empty text, which is passed to the script as the thumbnail.
+            string thumbnailImageBase64 = CreateThumbnailImageBase64(thumbnailImage) ?? string.Empty;
 
             // Make the silverlight call.
             CallJavascriptFunction("createViewportPositionedLabel", iAddressType, addressIndex, formId, viewportX, viewportY, title, line1, line2, price, assessorsParcelNumber, thumbnailImageBase64);
@@ -646,7 +650,7 @@ namespace Service.Mapping.Lib
         {
             ThrowExceptionIfNotReady();
             int iAddressType = (int)addressType;
-            string thumbnailImageBase64 = CreateThumbnailImageBase64(thumbnailImage);
+            string thumbnailImageBase64 = CreateThumbnailImageBase64(thumbnailImage) ?? string.Empty;
 
             // Make the silverlight call.
             CallJavascriptFunction("createLabel", iAddressType, addressIndex, formId, longitude, latitude, title, line1, line2, price, assessorsParcelNumber, thumbnailImageBase64);
@@ -1241,6 +1245,79 @@ namespace Service.Mapping.Lib
         }
 
         /// <summary>
+        /// Gets the session id of the map, which serves as the credentials of the geocoding service.
+        /// </summary>
+        public string SessionId
+        {
+            get
+            {
+                ThrowExceptionIfNotReady();
+
+                // Make the silverlight call.
+                object returnValue = CallJavascriptFunction("getSessionId");
+                string returnValueAsString = returnValue.ToString();
+
+                return (returnValueAsString);
+            }
+        }
+
+        /// <summary>
+        /// Sets the active markup tool of the map.
+        /// </summary>
+        /// <param name="tool">The name of the markup tool, or an empty string for none.</param>
+        public void SetMarkupTool(string tool)
+        {
+            ThrowExceptionIfNotReady();
+
+            // Make the silverlight call.
+            CallJavascriptFunction("setMarkupTool", tool);
+        }
+
+        /// <summary>
+        /// Gets the active markup tool of the map.
+        /// </summary>
+        /// <returns>The name of the markup tool, or an empty string for none.</returns>
+        public string GetMarkupTool()
+        {
+            ThrowExceptionIfNotReady();
+
+            // Make the silverlight call.
+            object returnValue = CallJavascriptFunction("getMarkupTool");
+            string returnValueAsString = returnValue.ToString();
+
+            return (returnValueAsString);
+        }
+
+        /// <summary>
+        /// Sets a property of the markups drawn with the markup tools.
+        /// </summary>
+        /// <param name="name">The name of the markup property.</param>
+        /// <param name="value">The value of the markup property as text.</param>
+        public void SetMarkupProperty(string name, string value)
+        {
+            ThrowExceptionIfNotReady();
+
+            // Make the silverlight call.
+            CallJavascriptFunction("setMarkupProperty", name, value);
+        }
+
+        /// <summary>
+        /// Gets a property of the markups drawn with the markup tools.
+        /// </summary>
+        /// <param name="name">The name of the markup property.</param>
+        /// <returns>The value of the markup property as text, or an empty string when it is not set.</returns>
+        public string GetMarkupProperty(string name)
+        {
+            ThrowExceptionIfNotReady();
+
+            // Make the silverlight call.
+            object returnValue = CallJavascriptFunction("getMarkupProperty", name);
+            string returnValueAsString = returnValue.ToString();
+
+            return (returnValueAsString);
+        }
+
+        /// <summary>
         /// Draws the internet browsers visual state to a bitmap.
         /// </summary>
         /// <returns>A bitmap image containing the visual state of the internet browser.</returns>
@@ -1611,7 +1688,7 @@ namespace Service.Mapping.Lib
             // elevationService
             // 
             elevationService.Credentials = null;
-            elevationService.Url = "http://gisdata.usgs.gov/XMLWebServices2/Elevation_Service.asmx";
+            elevationService.Url = Environment.GetEnvironmentVariable("SERVICE_MAPPING_ELEVATION_URL") ?? "http://gisdata.usgs.gov/XMLWebServices2/Elevation_Service.asmx";
             elevationService.UseDefaultCredentials = false;
             // 
             // mapLoadTimer

@@ -236,7 +236,18 @@ namespace Service.Mapping.Lib
 			{
 				refreshTimer.Stop();
 
-				Image newImage = MapControl.CreateImage();
+				Image newImage;
+				try
+				{
+					newImage = MapControl.CreateImage();
+				}
+				catch ( Exception )
+				{
+					// Where the browser cannot be drawn (Mono's WebBrowser has no ActiveX object),
+					// the thumbnail keeps its last image instead of ending the program from a
+					// timer tick.
+					return;
+				}
 
 				try
 				{
