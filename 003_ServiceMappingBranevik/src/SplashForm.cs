@@ -93,7 +93,7 @@ namespace Service.Mapping.Branevik
             System.Windows.Forms.Panel tokenPanel;
             System.Windows.Forms.Panel initializingPanel;
             System.Windows.Forms.Panel headingPanel;
-            System.Windows.Forms.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SplashForm));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SplashForm));
             System.Windows.Forms.StatusStrip statusStrip;
             System.Windows.Forms.ToolStripStatusLabel statusLabel;
             this.launchingRadioButton = new System.Windows.Forms.RadioButton();
@@ -314,7 +314,7 @@ namespace Service.Mapping.Branevik
             // authorizeWebService
             // 
             this.authorizeWebService.Credentials = null;
-            this.authorizeWebService.Url = "https://location.mapservice.example/Service.asmx";
+            this.authorizeWebService.Url = System.Environment.GetEnvironmentVariable("SERVICE_MAPPING_AUTHORIZE_URL") ?? "https://location.mapservice.example/Service.asmx";
             this.authorizeWebService.UseDefaultCredentials = false;
             this.authorizeWebService.Authorize3Completed += new Service.Mapping.Branevik.WebService.Authorize3CompletedEventHandler(this.authorizeWebService_Authorize3Completed);
             // 
@@ -1224,7 +1224,7 @@ namespace Service.Mapping.Branevik
                     }
                     else
                     {
-                        mappingAddressType = AddressType.Comp;
+                        mappingAddressType = AddressType.Comparable;
                     }
                     int mappingAddressTypeValue = (int)mappingAddressType;
                     //
