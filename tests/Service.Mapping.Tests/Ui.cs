@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
@@ -30,6 +32,7 @@ namespace Service.Mapping.Tests
         static Ui()
         {
             Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.GetCultureInfo("en-US");
             int port;
             TcpListener probe = new TcpListener(System.Net.IPAddress.Loopback, 0);
             probe.Start();
@@ -47,6 +50,7 @@ namespace Service.Mapping.Tests
             Environment.SetEnvironmentVariable("SERVICE_MAPPING_ELEVATION_URL", ServerUrl + "/Elevation_Service.asmx");
             Environment.SetEnvironmentVariable("SERVICE_MAPPING_AUTHORIZE_URL", ServerUrl + "/Service.asmx");
             Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            thread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
         }
@@ -93,6 +97,25 @@ namespace Service.Mapping.Tests
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
+        }
+
+        /// <summary>
+        /// A fresh copy of the sample report (stubs/SampleReport) in a folder of its own.
+        /// </summary>
+        public static string CopySampleReport()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs", "SampleReport")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            string source = Path.Combine(root, "stubs", "SampleReport");
+            string target = Path.Combine(Path.GetTempPath(), "service-mapping-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(target, file.Substring(source.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return Path.Combine(target, "report.xml");
         }
 
         /// <summary>
