@@ -177,6 +177,8 @@ namespace Mono.WebKit
 					if ( undoStates.Count == 0 )
 						throw new InvalidOperationException( "There is nothing to undo." );
 					LoadMap( undoStates.Pop() );
+					if ( undoStates.Count > 0 )
+						Post( "FireOnUndoDataAvailable" );
 					return null;
 				case "setMarkupTool":
 					if ( !MarkupTools.Contains( S( 0 ) ) )

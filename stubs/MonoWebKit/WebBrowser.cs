@@ -62,6 +62,19 @@ namespace Mono.WebKit
 			MapPage.Call( external, "SilverlightReadyCallback" );
 		}
 
+		/// <summary>
+		/// Mono's WebBrowser refreshes the page whenever its Enabled state changes (a modal dialog
+		/// disables the form) and waits for the load to finish again; the page keeps its state, as
+		/// the map does on Windows, where no reload happens.
+		/// </summary>
+		private void Reload()
+		{
+			if ( page != null && loadFinished != null )
+			{
+				loadFinished( this, new LoadFinishedEventArgs( url ) );
+			}
+		}
+
 		string IDocument.InvokeScript( string script )
 		{
 			return page.Evaluate( script );
@@ -95,9 +108,9 @@ namespace Mono.WebKit
 		System.Boolean Mono.WebBrowser.DOM.INavigation.Back() { throw new NotSupportedException(); }
 		System.Boolean Mono.WebBrowser.DOM.INavigation.Forward() { throw new NotSupportedException(); }
 		void Mono.WebBrowser.DOM.INavigation.Home() { throw new NotSupportedException(); }
-		void Mono.WebBrowser.DOM.INavigation.Reload() { throw new NotSupportedException(); }
-		void Mono.WebBrowser.DOM.INavigation.Reload(Mono.WebBrowser.ReloadOption option) { throw new NotSupportedException(); }
-		void Mono.WebBrowser.DOM.INavigation.Stop() { throw new NotSupportedException(); }
+		void Mono.WebBrowser.DOM.INavigation.Reload() { Reload(); }
+		void Mono.WebBrowser.DOM.INavigation.Reload(Mono.WebBrowser.ReloadOption option) { Reload(); }
+		void Mono.WebBrowser.DOM.INavigation.Stop() { }
 		System.Boolean Mono.WebBrowser.DOM.INavigation.CanGoBack { get { throw new NotSupportedException(); } }
 		System.Boolean Mono.WebBrowser.DOM.INavigation.CanGoForward { get { throw new NotSupportedException(); } }
 		System.Int32 Mono.WebBrowser.DOM.INavigation.HistoryCount { get { throw new NotSupportedException(); } }

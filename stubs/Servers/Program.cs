@@ -150,7 +150,8 @@ namespace Service.Mapping.StandInServers
 
 		/// <summary>
 		/// Interpolates the elevation (X_Value longitude, Y_Value latitude) bilinearly from the grid
-		/// in elevation.csv. Outside the grid it answers the service's no-data value.
+		/// in elevation.csv. Outside the grid it answers the service's no-data value. The result
+		/// holds one element whose text is the elevation.
 		/// </summary>
 		private static string Elevation( string ns, Func<string, string> argument )
 		{
@@ -170,7 +171,7 @@ namespace Service.Mapping.StandInServers
 					elevation /= 0.3048;
 				elevation = Math.Round( elevation, 2 );
 			}
-			return string.Format( CultureInfo.InvariantCulture, "<getElevationResponse xmlns=\"{0}\"><getElevationResult>{1}</getElevationResult></getElevationResponse>", ns, elevation.ToString( "R", CultureInfo.InvariantCulture ) );
+			return string.Format( CultureInfo.InvariantCulture, "<getElevationResponse xmlns=\"{0}\"><getElevationResult><double>{1}</double></getElevationResult></getElevationResponse>", ns, elevation.ToString( "R", CultureInfo.InvariantCulture ) );
 		}
 
 		/// <summary>

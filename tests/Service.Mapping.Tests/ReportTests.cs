@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Branevik.Lib.Tra;
 using Branevik.Lib.Tra.TraOleNet;
 using Service.Mapping.Branevik;
+using Service.Mapping.Lib;
 using Xunit;
 
 namespace Service.Mapping.Tests
@@ -102,6 +103,18 @@ namespace Service.Mapping.Tests
                 Assert.Equal("77 Elm Court, #2B", Row(form, "5")["Address"]);
                 Assert.Equal((short)4, Row(form, "5")["Type"]);
                 Assert.Equal("$1,450", Row(form, "5")["Information"]);
+
+                // Every address of the sample is found; the map gets a label for each row.
+                form.Show();
+                using (Dialogs dialogs = new Dialogs())
+                {
+                    Ui.Field<Button>(form, "btnGeocode").PerformClick();
+                    Ui.Pump(1000);
+                    Assert.Empty(dialogs.Messages);
+                }
+                Assert.Equal("High", Row(form, "0")["Confidence"]);
+                Assert.Equal(39.7905, Row(form, "0")["Latitude"]);
+                Assert.Equal(new[] { "0", "1", "2", "3", "4", "5" }, Ui.Field<BingMapControl>(form, "mapLayout").GetLocationData().Select(l => l.FormId).OrderBy(id => id));
             });
         }
 
