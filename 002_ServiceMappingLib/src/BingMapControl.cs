@@ -1339,25 +1339,34 @@ namespace Service.Mapping.Lib
                 {
                     IntPtr graphicHdc = graphic.GetHdc();
 
-                    object webBrowserActiveXInstance = browser.ActiveXInstance;
-                    // GetIUnknownForObject adds a reference, which the finally block releases on
-                    // every path.
-                    IntPtr viewObjPtr = Marshal.GetIUnknownForObject(webBrowserActiveXInstance);
+                    // The device context is released on every path, before the Graphics is
+                    // disposed.
                     try
                     {
-                        int ret = Ole32.OleDraw(viewObjPtr, 1, graphicHdc, ref browserRect);
-                        // A non-zero HRESULT from OleDraw becomes a MapControlException, after
-                        // which the bitmap is disposed below.
-                        if (ret != 0)
+                        object webBrowserActiveXInstance = browser.ActiveXInstance;
+                        // GetIUnknownForObject adds a reference, which the finally block releases on
+                        // every path.
+                        IntPtr viewObjPtr = Marshal.GetIUnknownForObject(webBrowserActiveXInstance);
+                        try
                         {
-                            string errorMessage = string.Format("An error occurred while creating the map image.{0}{0}Status Code = {1}", Environment.NewLine, ret);
-                            throw new MapControlException(errorMessage);
+                            int ret = Ole32.OleDraw(viewObjPtr, 1, graphicHdc, ref browserRect);
+                            // A non-zero HRESULT from OleDraw becomes a MapControlException, after
+                            // which the bitmap is disposed below.
+                            if (ret != 0)
+                            {
+                                string errorMessage = string.Format("An error occurred while creating the map image.{0}{0}Status Code = {1}", Environment.NewLine, ret);
+                                throw new MapControlException(errorMessage);
+                            }
+                        }
+                        finally
+                        {
+                            // Do necessary cleanup.
+                            Marshal.Release(viewObjPtr);
                         }
                     }
                     finally
                     {
-                        // Do necessary cleanup.
-                        Marshal.Release(viewObjPtr);
+                        graphic.ReleaseHdc(graphicHdc);
                     }
                 }
 

@@ -42,6 +42,31 @@ namespace Service.Mapping.Tests
         }
 
         [Fact]
+        public void FailedMapCaptureLeavesNoGraphicsThatEndsTheProgramAtGarbageCollection()
+        {
+            Ui.Run(() =>
+            {
+                MainForm form = Ui.OpenMap();
+                BingMapControl map = Ui.Field<BingMapControl>(form, "mapLayout");
+                Ui.WaitFor(() => !Ui.Field<Timer>(Ui.Field<BingMapThumbnailControl>(form, "mapThumbnail"), "refreshTimer").Enabled);
+                TabControl tabs = Ui.Field<TabControl>(form, "tcWorkspace");
+                tabs.SelectedTab = Ui.Field<TabPage>(form, "tabPreferences");
+                for (int i = 0; i < 3; i++)
+                {
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    Ui.Pump(100);
+                }
+                Assert.Equal("tabPreferences", tabs.SelectedTab.Name);
+                Assert.True(map.IsReadyInitialized);
+                // The test host swallows a finalizer's exception, so the sign checked here is that
+                // the capture fails for the browser alone: a Graphics still holding its device
+                // context fails in Dispose ("Object is busy") and is left to its finalizer.
+                Assert.Throws<NotSupportedException>(() => map.CreateImage());
+            });
+        }
+
+        [Fact]
         public void AddressLinesLeaveOutMissingPartsAndTheirSeparators()
         {
             Assert.Equal("Springfield, IL 62701", new StreetAddress("1 Main St", "Springfield", "IL", "62701", "US", 0, 0, "").FormattedLine2);
