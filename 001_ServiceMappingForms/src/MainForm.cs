@@ -512,9 +512,9 @@ namespace Service.Mapping.Forms
                     string caption = row["Caption"] != DBNull.Value ? (string)row["Caption"] : string.Empty;
                     string information = row["Information"] != DBNull.Value ? (string)row["Information"] : string.Empty;
                     string priceText, apn;
-                    // For the subject, the Information text is shown on the price line. For every
-                    // other type it goes on the APN line, and the other line stays empty.
-                    if (type == AddressType.Subject)
+                    // For every type but the subject, the Information text is the price. For the
+                    // subject it goes on the APN line, and the other line stays empty.
+                    if (type != AddressType.Subject)
                     {
                         priceText = information;
                         apn = String.Empty;

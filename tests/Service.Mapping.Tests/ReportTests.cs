@@ -8,6 +8,7 @@ using Branevik.Lib.Tra;
 using Branevik.Lib.Tra.TraOleNet;
 using Service.Mapping.Branevik;
 using Service.Mapping.Lib;
+using Service.Mapping.Lib.Serialization;
 using Xunit;
 
 namespace Service.Mapping.Tests
@@ -114,7 +115,13 @@ namespace Service.Mapping.Tests
                 }
                 Assert.Equal("High", Row(form, "0")["Confidence"]);
                 Assert.Equal(39.7905, Row(form, "0")["Latitude"]);
-                Assert.Equal(new[] { "0", "1", "2", "3", "4", "5" }, Ui.Field<BingMapControl>(form, "mapLayout").GetLocationData().Select(l => l.FormId).OrderBy(id => id));
+                SerializableLabelManagerState[] labels = Ui.Field<BingMapControl>(form, "mapLayout").GetLocationData().ToArray();
+                Assert.Equal(new[] { "0", "1", "2", "3", "4", "5" }, labels.Select(l => l.FormId).OrderBy(id => id));
+                // The subject's Information is its APN; a comp's is its price.
+                Assert.Equal("APN: 14-28-301-012", labels.Single(l => l.FormId == "0").AssessorsParcelNumber);
+                Assert.Equal("", labels.Single(l => l.FormId == "0").Price);
+                Assert.Equal("$350,000", labels.Single(l => l.FormId == "1").Price);
+                Assert.Equal("", labels.Single(l => l.FormId == "1").AssessorsParcelNumber);
             });
         }
 
