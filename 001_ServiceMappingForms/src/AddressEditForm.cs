@@ -47,9 +47,11 @@ namespace Service.Mapping.Forms
         {
             // Both addresses must be non-null, or this method throws.
             lblOriginalAddress.Text = originalAddress.FormattedFullAddress;
-            // Setting Text in LoadAddress resets each box's Modified flag, so only edits typed
-            // during this dialog count toward clearing Confidence.
+            // Setting Text in LoadAddress does not reset each box's Modified flag on every
+            // runtime, so the flags are reset here and only edits typed during this dialog count
+            // toward clearing Confidence.
             LoadAddress(newAddress);
+            txtAddress.Modified = txtLocality.Modified = txtAdminDistrict.Modified = txtPostalCode.Modified = false;
             this.ShowDialog();
             // Runs whichever button closed the dialog, so newAddress holds the edited values even
             // after No. Callers act on the returned result.
@@ -67,9 +69,9 @@ namespace Service.Mapping.Forms
             address.AdminDistrict = txtAdminDistrict.Text;
             address.PostalCode = txtPostalCode.Text;
 
-            // Single & evaluates all four flags. Confidence is cleared only when the user has
-            // edited every field; editing three leaves it as it was.
-            if (txtAddress.Modified & txtLocality.Modified & txtAdminDistrict.Modified & txtPostalCode.Modified)
+            // An edit to any field changes the address, so its geocode confidence no longer holds
+            // and is cleared.
+            if (txtAddress.Modified || txtLocality.Modified || txtAdminDistrict.Modified || txtPostalCode.Modified)
             {
                 address.Confidence = string.Empty;
             }

@@ -61,6 +61,12 @@ namespace Service.Mapping.Forms
 		/// </summary>
 		private void HandleAddressDrawItem(object sender, DrawItemEventArgs e)
 		{
+			// An empty list still draws its focus with index -1, which has no item to draw
+			if (e.Index < 0)
+			{
+				return;
+			}
+
 			// Get information about the item to display
 			StreetAddress address = ((ListBox)sender).Items[e.Index] as StreetAddress;
 
@@ -79,11 +85,12 @@ namespace Service.Mapping.Forms
 			e.DrawBackground();
 
 			// Set the clip region
-			e.Graphics.Clip = new Region(e.Bounds);
+			e.Graphics.SetClip(e.Bounds);
 
 			// Draw the text lines
 			e.Graphics.DrawString(address.FormattedLine1, e.Font, brushText, pointLine1);
 			e.Graphics.DrawString(address.FormattedLine2, e.Font, brushText, pointLine2);
+			brushText.Dispose();
 
 			// Draw the focus rectangle
 			e.DrawFocusRectangle();

@@ -350,7 +350,7 @@ namespace Service.Mapping.Forms
                 ComboBox picker = sender as ComboBox;
 
                 e.DrawBackground();
-                e.Graphics.Clip = new Region(e.Bounds);
+                e.Graphics.SetClip(e.Bounds);
                 // An index of -1 means there is no item to draw, so only the background is
                 // painted.
                 if (e.Index >= 0)
@@ -361,8 +361,9 @@ namespace Service.Mapping.Forms
                     int middle = e.Bounds.Height / 2 + e.Bounds.Top;
                     Point startingPoint = new Point(e.Bounds.Left + 4, middle);
                     Point endingPoint = new Point(e.Bounds.Right - 4, middle);
-                    Pen pen = new Pen(new SolidBrush(Color.Black), width);
+                    Pen pen = new Pen(Color.Black, width);
                     e.Graphics.DrawLine(pen, startingPoint, endingPoint);
+                    pen.Dispose();
                 }
             }
         }
@@ -868,7 +869,11 @@ namespace Service.Mapping.Forms
             {
                 // The timer is stopped first so the copy runs once per click.
                 this.clipboardTimer.Stop();
-                Clipboard.SetImage(GetMapImage());
+                // The clipboard takes a copy of the image, so the map image is disposed after.
+                using (Image mapImage = GetMapImage())
+                {
+                    Clipboard.SetImage(mapImage);
+                }
             }
             catch (Exception ex)
             {

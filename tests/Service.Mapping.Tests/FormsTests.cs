@@ -121,36 +121,34 @@ namespace Service.Mapping.Tests
         }
 
         [Fact]
-        public void EditDialogSavesTheEditsAndClearsConfidenceOnlyWhenEveryPartChanged()
+        public void EditDialogSavesTheEditsAndClearsConfidenceWhenAnyPartChanged()
         {
             Ui.Run(() =>
             {
-                foreach (bool everyPart in new[] { false, true })
+                // One dialog serves every address, as the geocoder keeps it.
+                using (AddressEditForm dialog = new AddressEditForm())
                 {
-                    StreetAddress original = new StreetAddress("12 Oak", "Springfeld", "IL", "6270", "US", 0, 0, "");
-                    StreetAddress match = new StreetAddress("12 Oak St", "Springfield", "IL", "62704", "US", 39.8, -89.6, "Medium");
-                    using (AddressEditForm dialog = new AddressEditForm())
-                    using (new Dialogs(form =>
+                    foreach (bool streetEdited in new[] { true, false })
                     {
-                        Ui.Field<TextBox>(form, "txtAddress").Text = "12 Oak Street";
-                        if (everyPart)
+                        StreetAddress original = new StreetAddress("12 Oak", "Springfeld", "IL", "6270", "US", 0, 0, "");
+                        StreetAddress match = new StreetAddress("12 Oak St", "Springfield", "IL", "62704", "US", 39.8, -89.6, "Medium");
+                        using (new Dialogs(form =>
                         {
-                            foreach (string name in new[] { "txtAddress", "txtLocality", "txtAdminDistrict", "txtPostalCode" })
-                                Ui.Field<TextBox>(form, name).Modified = true;
-                        }
-                        else
+                            if (streetEdited)
+                            {
+                                Ui.Field<TextBox>(form, "txtAddress").Text = "12 Oak Street";
+                                Ui.Field<TextBox>(form, "txtAddress").Modified = true;
+                            }
+                            Ui.Field<Button>(form, "btnYes").PerformClick();
+                            return true;
+                        }))
                         {
-                            Ui.Field<TextBox>(form, "txtAddress").Modified = true;
+                            Assert.Equal(DialogResult.OK, dialog.ShowDialog(original, match));
                         }
-                        Ui.Field<Button>(form, "btnYes").PerformClick();
-                        return true;
-                    }))
-                    {
-                        Assert.Equal(DialogResult.OK, dialog.ShowDialog(original, match));
+                        Assert.Equal(streetEdited ? "12 Oak Street" : "12 Oak St", match.Street);
+                        Assert.Equal("Springfield", match.Locality);
+                        Assert.Equal(streetEdited ? "" : "Medium", match.Confidence);
                     }
-                    Assert.Equal("12 Oak Street", match.Street);
-                    Assert.Equal("Springfield", match.Locality);
-                    Assert.Equal(everyPart ? "" : "Medium", match.Confidence);
                 }
             });
         }
