@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -122,10 +123,10 @@ namespace Service.Mapping.Lib
                                 double locationLongitude = location.Longitude;
                                 double locationLatitude = location.Latitude;
 
-                                // The coordinates are sent as text formatted with the current
-                                // culture.
-                                string longitude = locationLongitude.ToString();
-                                string latitude = locationLatitude.ToString();
+                                // The coordinates are sent as text in the service's invariant
+                                // number format, whatever the current culture.
+                                string longitude = locationLongitude.ToString(CultureInfo.InvariantCulture);
+                                string latitude = locationLatitude.ToString(CultureInfo.InvariantCulture);
 
                                 // ReSharper disable SuggestUseVarKeywordEvident
                                 XmlNode altitudeNode = mapControl.elevationService.getElevation(longitude, latitude, "METERS", null, "true");
@@ -136,7 +137,7 @@ namespace Service.Mapping.Lib
                                 // The service returns the elevation as the node's inner text. Text
                                 // that does not parse throws, and the error reaches the user
                                 // through the catch below.
-                                double getAltitude = double.Parse(getAltidudeXml);
+                                double getAltitude = double.Parse(getAltidudeXml, CultureInfo.InvariantCulture);
 
                                 /* It is not unusual for the elevation service to return some ridiculous negative
                                  * value.  This is most likely problem with the service itself, but to prevent our
@@ -1502,6 +1503,8 @@ namespace Service.Mapping.Lib
 
         private void mapLoadTimer_Tick(object sender, EventArgs e)
         {
+            // The timeout is reported once.
+            mapLoadTimer.Stop();
             // Set before OnReady is raised so handlers already see the timeout and a later ready
             // call from the page is ignored.
             IsReadyTimedOut = true;

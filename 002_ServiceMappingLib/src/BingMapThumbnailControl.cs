@@ -206,6 +206,15 @@ namespace Service.Mapping.Lib
 
 		protected override void Dispose( bool disposing )
 		{
+			if ( disposing )
+			{
+				// Releasing the map control removes this control's handlers from its events.
+				MapControl = null;
+				if ( thumbnailBox.Image != null )
+				{
+					thumbnailBox.Image.Dispose();
+				}
+			}
 			if ( disposing && ( components != null ) )
 			{
 				components.Dispose();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Service.Mapping.Forms;
@@ -61,11 +62,16 @@ namespace Service.Mapping.Tests
                 {
                     MainForm form = new MainForm(new TestSettingsProvider(), "no map here", "test-key", null);
                     form.InitializeMap();
+                    // The page never tells that it is ready; its minute is shortened here.
+                    Ui.Field<Timer>(Map(form), "mapLoadTimer").Interval = 100;
                     form.Show();
                     Ui.WaitFor(() => dialogs.Messages.Count > 0);
                     Assert.StartsWith("An error occurred while loading the map control:", dialogs.Messages[0]);
                     Assert.Equal(DialogResult.Abort, form.DialogResult);
                     Assert.False(Ui.Field<Button>(form, "btnGeocode").Enabled);
+                    // The timeout is reported once.
+                    Ui.Pump(1000);
+                    Assert.Single(dialogs.Messages, message => message.Contains("timed out while waiting for the map"));
                 }
             });
         }
@@ -172,6 +178,34 @@ namespace Service.Mapping.Tests
             {
                 Environment.SetEnvironmentVariable("SERVICE_MAPPING_ELEVATION_URL", elevationUrl);
             }
+        }
+
+        [Fact]
+        public void ElevationLookupKeepsTheServiceNumberFormatUnderACommaCulture()
+        {
+            Ui.Run(() =>
+            {
+                MainForm form = Ui.OpenMap();
+                object page = Ui.Field<WebBrowser>(Map(form), "browser").ObjectForScripting;
+                SerializableLocationList list = new SerializableLocationList { Locations = new List<SerializableLocation> { new SerializableLocation { Latitude = 39.7905, Longitude = -89.6632 } } };
+                // The lookups run on worker threads, which take the default culture.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+                try
+                {
+                    using (Dialogs dialogs = new Dialogs())
+                    {
+                        // As the page asks for the labels' altitudes after a best fit.
+                        string xml = (string)Ui.Call(page, "GetAltitudesCallback", list.SerializeToXml());
+                        Assert.Empty(dialogs.Messages);
+                        Assert.InRange(SerializableLocationList.DeserializeFromXml(xml).Locations[0].Altitude, 150, 200);
+                    }
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = culture;
+                }
+            });
         }
 
         [Fact]
