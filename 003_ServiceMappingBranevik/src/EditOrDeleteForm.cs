@@ -59,6 +59,11 @@ namespace Service.Mapping.Branevik
 
     protected override void Dispose(bool disposing)
     {
+      // The picture box does not dispose its image; disposing it releases the image file.
+      if (disposing && mapPictureBox.Image != null)
+      {
+        mapPictureBox.Image.Dispose();
+      }
       if (disposing && components != null)
       {
         components.Dispose();
@@ -170,7 +175,7 @@ namespace Service.Mapping.Branevik
           if (File.Exists(imageFile))
           {
             // Image.FromFile keeps the file open while the image is alive, so the file stays
-            // locked for as long as the picture box shows it.
+            // locked until the dialog is disposed.
             Image image = Image.FromFile(imageFile);
             this.mapPictureBox.Image = image;
           }
