@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Starts a program on the stand-ins (stubs/), building first if needed:
-#   ./start.sh forms              the test program of part 001
-#   ./start.sh report [IMAGE_ID]  the report program's mapper (part 003) on a copy of the sample
-#                                 report in out/report/, optionally with a map's image id
+#   ./start.sh forms              the test program of Service.Mapping.Forms
+#   ./start.sh report [IMAGE_ID]  the report program's mapper (Service.Mapping.Branevik) on a copy
+#                                 of the sample report in out/report/, optionally with a map's image id
 # Without a DISPLAY the program runs under xvfb-run.
 set -e
 cd "$(dirname "$0")"
@@ -11,7 +11,7 @@ export MONO_BROWSER_ENGINE=webkit MONO_IOMAP=all
 export SERVICE_MAPPING_GEOCODE_URL=http://127.0.0.1:$port/REST/v1/Locations/
 export SERVICE_MAPPING_ELEVATION_URL=http://127.0.0.1:$port/Elevation_Service.asmx
 export SERVICE_MAPPING_AUTHORIZE_URL=http://127.0.0.1:$port/Service.asmx
-[ -f 003_ServiceMappingBranevik/bin/Debug/net48/Service.Mapping.Branevik.exe ] || dotnet build ServiceMapping.sln -nologo -v q
+[ -f Service.Mapping.Branevik/bin/Debug/net48/Service.Mapping.Branevik.exe ] || dotnet build ServiceMapping.sln -nologo -v q
 if ! (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; then
   mono stubs/Servers/bin/Debug/net48/Service.Mapping.StandInServers.exe "$port" &
   server=$!
@@ -22,12 +22,12 @@ run=()
 [ -n "$DISPLAY" ] || run=(xvfb-run -a -s "-screen 0 1280x1024x24")
 case "$1" in
   forms)
-    "${run[@]}" mono 001_ServiceMappingForms/bin/Debug/net48/Service.Mapping.Forms.exe "http://127.0.0.1:$port/map" test-key ;;
+    "${run[@]}" mono Service.Mapping.Forms/bin/Debug/net48/Service.Mapping.Forms.exe "http://127.0.0.1:$port/map" test-key ;;
   report)
     shift
     [ -f out/report/report.xml ] || { mkdir -p out; cp -r stubs/SampleReport out/report; }
     export SERVICE_MAPPING_REPORT=$PWD/out/report/report.xml
-    "${run[@]}" mono 003_ServiceMappingBranevik/bin/Debug/net48/Service.Mapping.Branevik.exe "$@" ;;
+    "${run[@]}" mono Service.Mapping.Branevik/bin/Debug/net48/Service.Mapping.Branevik.exe "$@" ;;
   *)
     echo "usage: $0 forms | report [IMAGE_ID]" >&2; exit 2 ;;
 esac
