@@ -1,4 +1,4 @@
-// STAND-IN: the report program's data types and geocode store, as part 003 uses them.
+// STAND-IN: the report program's data types and geocode store, as Service.Mapping.Branevik uses them.
 using System;
 using System.Globalization;
 using System.Xml.Linq;

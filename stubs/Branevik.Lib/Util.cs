@@ -1,4 +1,4 @@
-// STAND-IN: small working replacements for the maker's utility classes that part 003 calls.
+// STAND-IN: small working replacements for the maker's utility classes that Service.Mapping.Branevik calls.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

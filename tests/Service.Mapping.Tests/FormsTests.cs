@@ -8,7 +8,7 @@ using Xunit;
 namespace Service.Mapping.Tests
 {
     /// <summary>
-    /// Part 001: the test program's start, and the address rules the geocoder and its dialogs rest on.
+    /// Service.Mapping.Forms: the test program's start, and the address rules the geocoder and its dialogs rest on.
     /// </summary>
     public class FormsTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 namespace Service.Mapping.Tests
 {
     /// <summary>
-    /// Part 003: the start, the licence and sign-in steps, reading the report, the edit or delete
+    /// Service.Mapping.Branevik: the start, the licence and sign-in steps, reading the report, the edit or delete
     /// dialog and the settings. Everything after the licence check is entered by the test.
     /// </summary>
     public class ReportTests
