@@ -1002,7 +1002,7 @@ namespace Service.Mapping.Forms
             string s = e.ErrorMessage;
             string message = String.Format("An error occurred while loading the map control:{0}{0}{1}", Environment.NewLine, s);
 
-            MessageBox.Show((IWin32Window)Form.ActiveForm, message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(Form.ActiveForm, message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
 
         private void HandleOutlineColorClick(object sender, EventArgs e)
@@ -1692,7 +1692,7 @@ namespace Service.Mapping.Forms
             // own markup property whenever the map returns a non-empty value.
             double markupBorderSize = Convert.ToDouble(this.cmboMarkupBorderSize.SelectedItem.ToString());
             // Converts the up-down percentage back to a fraction, so 50 becomes 0.5.
-            double opacity = ((double)(decimal)this.numMarkupOpacity.Value) / 100;
+            double opacity = ((double)this.numMarkupOpacity.Value) / 100;
             string propertyValue = this.mapLayout.GetMarkupProperty(MarkupPropertyNames.ForeColor);
             if (propertyValue != null && propertyValue != string.Empty)
             {

@@ -541,7 +541,7 @@ namespace Service.Mapping.Forms
                 // disposed before the swap. This object owns the bitmap it holds, and callers must
                 // not use a bitmap after replacing it. Values are expected to be non-null, because
                 // the held image is disposed on the next change.
-                if ((object)value != (object)m_PreviewImage)
+                if (value != m_PreviewImage)
                 {
                     m_PreviewImage.Dispose();
                     m_PreviewImage = value;
