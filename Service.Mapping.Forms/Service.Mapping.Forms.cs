@@ -208,7 +208,7 @@ namespace Service.Mapping.Forms
     }
 
     #endregion  //  GeoLocator 
-    #region  BingGeocoder 
+    #region  BingGeoLocator 
 
     [Description("A device for obtaining Earth coordinates for a given street address.")]
     public class BingGeoLocator : GeoLocator
@@ -302,7 +302,7 @@ namespace Service.Mapping.Forms
         {
             // This is assigned inside the worker. It stays null only when the worker throws, and
             // then EndInvoke throws before it is returned.
-            var rc = (Services.Serializable.Location[])null;
+            Services.Serializable.Location[] rc = null;
 
             var worker = new MethodInvoker(delegate ()
             {
@@ -341,9 +341,8 @@ namespace Service.Mapping.Forms
         [Description("Locates the specified address in Earth coordinates.")]
         public override StreetAddress LocateAddress(StreetAddress address, string credentials)
         {
-            var addresses = (StreetAddress[])null;
             var matches = FetchGeocodes(address, credentials);
-            addresses = BuildAddressArray(matches);
+            var addresses = BuildAddressArray(matches);
 
             StreetAddress rc = null;
             // When there are several matches, the user is always asked to choose, whatever their
@@ -421,7 +420,7 @@ namespace Service.Mapping.Forms
         #endregion  //  Methods 
     }
 
-    #endregion  //  BingGeocoder 
+    #endregion  //  BingGeoLocator 
 
     #region  AppraisalMap 
 
@@ -895,8 +894,7 @@ namespace Service.Mapping.Forms
             {
                 if (!subjectLabelBorderColorValue.HasValue)
                 {
-                    var sysColor = Color.Red;
-                    subjectLabelBorderColorValue = sysColor;
+                    subjectLabelBorderColorValue = Color.Red;
                 }
                 return this.subjectLabelBorderColorValue.Value;
             }
@@ -911,8 +909,7 @@ namespace Service.Mapping.Forms
             {
                 if (!subjectLabelTextColorValue.HasValue)
                 {
-                    var sysColor = Color.Black;
-                    subjectLabelTextColorValue = sysColor;
+                    subjectLabelTextColorValue = Color.Black;
                 }
                 return this.subjectLabelTextColorValue.Value;
             }
@@ -927,8 +924,7 @@ namespace Service.Mapping.Forms
             {
                 if (!subjectLabelBackColorValue.HasValue)
                 {
-                    var sysColor = Color.White;
-                    subjectLabelBackColorValue = sysColor;
+                    subjectLabelBackColorValue = Color.White;
                 }
                 return this.subjectLabelBackColorValue.Value;
             }
@@ -943,8 +939,7 @@ namespace Service.Mapping.Forms
             {
                 if (!comparableLabelBorderColorValue.HasValue)
                 {
-                    var sysColor = Color.Green;
-                    comparableLabelBorderColorValue = sysColor;
+                    comparableLabelBorderColorValue = Color.Green;
                 }
                 return this.comparableLabelBorderColorValue.Value;
             }
@@ -959,8 +954,7 @@ namespace Service.Mapping.Forms
             {
                 if (!comparableLabelTextColorValue.HasValue)
                 {
-                    var sysColor = Color.Black;
-                    comparableLabelTextColorValue = sysColor;
+                    comparableLabelTextColorValue = Color.Black;
                 }
                 return this.comparableLabelTextColorValue.Value;
             }
@@ -975,8 +969,7 @@ namespace Service.Mapping.Forms
             {
                 if (!comparableLabelBackColorValue.HasValue)
                 {
-                    var sysColor = Color.White;
-                    comparableLabelBackColorValue = sysColor;
+                    comparableLabelBackColorValue = Color.White;
                 }
                 return this.comparableLabelBackColorValue.Value;
             }
@@ -991,8 +984,7 @@ namespace Service.Mapping.Forms
             {
                 if (!listingLabelBorderColorValue.HasValue)
                 {
-                    var sysColor = Color.Blue;
-                    listingLabelBorderColorValue = sysColor;
+                    listingLabelBorderColorValue = Color.Blue;
                 }
                 return this.listingLabelBorderColorValue.Value;
             }
@@ -1007,8 +999,7 @@ namespace Service.Mapping.Forms
             {
                 if (!listingLabelTextColorValue.HasValue)
                 {
-                    var sysColor = Color.Black;
-                    listingLabelTextColorValue = sysColor;
+                    listingLabelTextColorValue = Color.Black;
                 }
                 return this.listingLabelTextColorValue.Value;
             }
@@ -1023,8 +1014,7 @@ namespace Service.Mapping.Forms
             {
                 if (!listingLabelBackColorValue.HasValue)
                 {
-                    var sysColor = Color.White;
-                    listingLabelBackColorValue = sysColor;
+                    listingLabelBackColorValue = Color.White;
                 }
                 return this.listingLabelBackColorValue.Value;
             }
@@ -1039,8 +1029,7 @@ namespace Service.Mapping.Forms
             {
                 if (!rentalLabelBorderColorValue.HasValue)
                 {
-                    var sysColor = Color.Purple;
-                    rentalLabelBorderColorValue = sysColor;
+                    rentalLabelBorderColorValue = Color.Purple;
                 }
                 return this.rentalLabelBorderColorValue.Value;
             }
@@ -1055,8 +1044,7 @@ namespace Service.Mapping.Forms
             {
                 if (!rentalLabelTextColorValue.HasValue)
                 {
-                    var sysColor = Color.Black;
-                    rentalLabelTextColorValue = sysColor;
+                    rentalLabelTextColorValue = Color.Black;
                 }
                 return this.rentalLabelTextColorValue.Value;
             }
@@ -1071,8 +1059,7 @@ namespace Service.Mapping.Forms
             {
                 if (!rentalLabelBackColorValue.HasValue)
                 {
-                    var sysColor = Color.White;
-                    rentalLabelBackColorValue = sysColor;
+                    rentalLabelBackColorValue = Color.White;
                 }
                 return this.rentalLabelBackColorValue.Value;
             }
@@ -1087,8 +1074,7 @@ namespace Service.Mapping.Forms
             {
                 if (!markupBorderColorValue.HasValue)
                 {
-                    var sysColor = Color.Black;
-                    markupBorderColorValue = sysColor;
+                    markupBorderColorValue = Color.Black;
                 }
                 return this.markupBorderColorValue.Value;
             }
@@ -1103,8 +1089,7 @@ namespace Service.Mapping.Forms
             {
                 if (!markupBackColorValue.HasValue)
                 {
-                    var sysColor = Color.Yellow;
-                    markupBackColorValue = sysColor;
+                    markupBackColorValue = Color.Yellow;
                 }
                 return this.markupBackColorValue.Value;
             }
@@ -1119,8 +1104,7 @@ namespace Service.Mapping.Forms
             {
                 if (!markupBorderSizeValue.HasValue)
                 {
-                    var sysValue = 1.0;
-                    markupBorderSizeValue = sysValue;
+                    markupBorderSizeValue = 1.0;
                 }
                 return this.markupBorderSizeValue.Value;
             }
@@ -1136,8 +1120,7 @@ namespace Service.Mapping.Forms
                 if (!markupOpacityValue.HasValue)
                 {
                     // The default opacity is 0.25, and the border size defaults to 1.0.
-                    var sysValue = 0.25;
-                    markupOpacityValue = sysValue;
+                    markupOpacityValue = 0.25;
                 }
                 return this.markupOpacityValue.Value;
             }
