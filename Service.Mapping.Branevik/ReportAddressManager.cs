@@ -12,7 +12,7 @@ namespace Service.Mapping.Branevik
   {
     #region Fields
 
-    private readonly Dictionary<int, string> manager;
+    private readonly Dictionary<int, string> streets;
     private readonly Dictionary<int, TraComparableType> compTypeIds;
 
     #endregion Fields
@@ -21,7 +21,7 @@ namespace Service.Mapping.Branevik
 
     public ReportAddressManager()
     {
-      this.manager = new Dictionary<int, string>();
+      this.streets = new Dictionary<int, string>();
       this.compTypeIds = new Dictionary<int, TraComparableType>(14);
       compTypeIds.Add(13, TraComparableType.NA);
       compTypeIds.Add(0, TraComparableType.RES_GENERAL);
@@ -54,7 +54,7 @@ namespace Service.Mapping.Branevik
     public int Add(TraComparableType addressType, int compIndex, string street)
     {
       int labelId = CreateLabelId(addressType, compIndex);
-      this.manager.Add(labelId, street);
+      this.streets.Add(labelId, street);
       return labelId;
     }
 
@@ -66,9 +66,9 @@ namespace Service.Mapping.Branevik
                     out string street)
     {
       this.ParseLabelId(key, out addressType, out compIndex);
-      if (this.manager.ContainsKey(key))
+      if (this.streets.ContainsKey(key))
       {
-        street = this.manager[key];
+        street = this.streets[key];
         return true;
       }
       else

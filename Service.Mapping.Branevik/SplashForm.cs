@@ -865,12 +865,12 @@ namespace Service.Mapping.Branevik
                 city = this.traTool.GetCellText("OFFSCRN", "SubjectCity");
             }
 
-            string state2 = this.traTool.GetCellText(majorReportId, "SubjectState");
-            if (string.IsNullOrEmpty(state2))
+            string stateText = this.traTool.GetCellText(majorReportId, "SubjectState");
+            if (string.IsNullOrEmpty(stateText))
             {
-                state2 = this.traTool.GetCellText("OFFSCRN", "SubjectState");
+                stateText = this.traTool.GetCellText("OFFSCRN", "SubjectState");
             }
-            string state = AddressUtility.GetStateValue(state2);
+            string state = AddressUtility.GetStateValue(stateText);
 
             string zipdashplus4 = this.traTool.GetCellText(majorReportId, "SubjectZip");
             if (string.IsNullOrEmpty(zipdashplus4))

@@ -26,7 +26,7 @@ namespace Service.Mapping.Forms
         private System.Windows.Forms.TextBox txtAddress;
         private System.Windows.Forms.GroupBox grpOriginalAddress;
         private System.Windows.Forms.Label lblOriginalAddress;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblReplacePrompt;
 
         [Description("Initializes a new instance of the AddressEditForm.")]
         public AddressEditForm()
@@ -96,7 +96,7 @@ namespace Service.Mapping.Forms
         {
             this.btnNo = new System.Windows.Forms.Button();
             this.btnYes = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblReplacePrompt = new System.Windows.Forms.Label();
             System.Windows.Forms.Panel bottomPanel = new System.Windows.Forms.Panel();
             this.grpOriginalAddress = new System.Windows.Forms.GroupBox();
             this.lblOriginalAddress = new System.Windows.Forms.Label();
@@ -120,7 +120,7 @@ namespace Service.Mapping.Forms
             // 
             bottomPanel.Controls.Add(this.btnNo);
             bottomPanel.Controls.Add(this.btnYes);
-            bottomPanel.Controls.Add(this.label1);
+            bottomPanel.Controls.Add(this.lblReplacePrompt);
             bottomPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
             bottomPanel.Location = new System.Drawing.Point(0, 238);
             bottomPanel.Name = "bottomPanel";
@@ -149,13 +149,13 @@ namespace Service.Mapping.Forms
             this.btnYes.Text = "&Yes";
             this.btnYes.UseVisualStyleBackColor = true;
             // 
-            // label1
+            // lblReplacePrompt
             // 
-            this.label1.Location = new System.Drawing.Point(12, 3);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(322, 32);
-            this.label1.TabIndex = 2;
-            this.label1.Text = "Do you want to Replace the Original address with the new one in the report?";
+            this.lblReplacePrompt.Location = new System.Drawing.Point(12, 3);
+            this.lblReplacePrompt.Name = "lblReplacePrompt";
+            this.lblReplacePrompt.Size = new System.Drawing.Size(322, 32);
+            this.lblReplacePrompt.TabIndex = 2;
+            this.lblReplacePrompt.Text = "Do you want to Replace the Original address with the new one in the report?";
             // 
             // grpOriginalAddress
             // 

@@ -1593,9 +1593,9 @@ namespace Service.Mapping.Lib
                     // LargeChange is set to the visible fraction of the map times Maximum, which
                     // sizes the thumb. For example, container height 400, browser height 530 and
                     // Maximum 100 give floor(75.47) = 75.
-                    double vUpdatedSmallInterval = Math.Floor(vMapSizeY / vMapTotalSizeY * vMaximum);
-                    vScrollBar.LargeChange = (int)vUpdatedSmallInterval;
-                    double vUpdatedMaximumMinusLargeChange = vScrollBar.Maximum - vUpdatedSmallInterval;
+                    double vUpdatedLargeChange = Math.Floor(vMapSizeY / vMapTotalSizeY * vMaximum);
+                    vScrollBar.LargeChange = (int)vUpdatedLargeChange;
+                    double vUpdatedMaximumMinusLargeChange = vScrollBar.Maximum - vUpdatedLargeChange;
                     // The old value keeps its relative position within the new range of Maximum -
                     // LargeChange. For example, value 25 in an old range of 50 is 0.5, and a new
                     // range of 25 gives floor(12.5) = 12.
@@ -1619,9 +1619,9 @@ namespace Service.Mapping.Lib
                     double hValueRelative = hValue / hMaximumMinusLargeChange;
                     double hMapSizeX = containerWidth;
                     double hMapTotalSizeX = browserWidth;
-                    double hUpdatedSmallInterval = Math.Floor(hMapSizeX / hMapTotalSizeX * hMaximum);
-                    hScrollBar.LargeChange = (int)hUpdatedSmallInterval;
-                    double hUpdatedMaximumMinusLargeChange = vScrollBar.Maximum - hUpdatedSmallInterval;
+                    double hUpdatedLargeChange = Math.Floor(hMapSizeX / hMapTotalSizeX * hMaximum);
+                    hScrollBar.LargeChange = (int)hUpdatedLargeChange;
+                    double hUpdatedMaximumMinusLargeChange = vScrollBar.Maximum - hUpdatedLargeChange;
                     double hUpdatedMapValue = Math.Floor(hValueRelative * hUpdatedMaximumMinusLargeChange);
                     hScrollBar.Value = (int)hUpdatedMapValue;
                 }
