@@ -999,8 +999,7 @@ namespace Service.Mapping.Forms
             // Abort tells the caller that the dialog ended because the map control failed to load.
             this.DialogResult = DialogResult.Abort;
 
-            string s = e.ErrorMessage;
-            string message = String.Format("An error occurred while loading the map control:{0}{0}{1}", Environment.NewLine, s);
+            string message = String.Format("An error occurred while loading the map control:{0}{0}{1}", Environment.NewLine, e.ErrorMessage);
 
             MessageBox.Show(Form.ActiveForm, message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
@@ -1745,14 +1744,14 @@ namespace Service.Mapping.Forms
 
         protected void SynchronizeAddressesWithMapState()
         {
-            DataTable map = this.AddressesTable;
+            DataTable addresses = this.AddressesTable;
             string sqlExpression = string.Empty;
             DataRow[] rows = null;
 
             // Every row is hidden first. Only rows whose ID appears in the map's location data are
             // shown again, each taking the coordinates stored on the map. Rows with no label on
             // the map therefore end up hidden.
-            rows = map.Select(sqlExpression);
+            rows = addresses.Select(sqlExpression);
             if (rows != null)
             {
                 foreach (DataRow row in rows)
@@ -1773,7 +1772,7 @@ namespace Service.Mapping.Forms
                 // literal. For example, the ID O'Neil becomes ID = 'O''Neil'. A null ID matches
                 // rows whose ID is empty.
                 sqlExpression = "ID = '" + (id ?? string.Empty).Replace("'", "''") + "'";
-                rows = map.Select(sqlExpression);
+                rows = addresses.Select(sqlExpression);
                 if (rows != null)
                 {
                     foreach (DataRow row in rows)
